@@ -10,7 +10,6 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.PlottingServices;
 using Autodesk.AutoCAD.LayerManager;
 using Analist;
-using InterTAF;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Drawing.Text;
@@ -82,7 +81,7 @@ namespace Analist
             {
 
                 /* global option list: search path */
-                tet.option = searchpath;
+                tet.set_option(searchpath);
 
                 /* Open the input PDF */
                 doc = tet.open_document(args.GetValue(0).ToString(), optlist);

@@ -47,8 +47,8 @@ namespace Analist
             Z = cPoint.Z;
             Name = cPoint.Name;
             Commento = cPoint.Commento;
-            AnGpsUtil.ConvertWGS84ToCartesiane(AnGpsUtil.Deg2Rad(cPoint.Longitude), AnGpsUtil.Deg2Rad(cPoint.Latitude), 0,
-                                        ref m_dCartX, ref m_dCartY, ref m_dCartZ);
+            AnConvertAngle.ConvertWGS84ToCartesiane(AnUtil.GetRadianti(cPoint.Longitude), AnUtil.GetRadianti(cPoint.Latitude), 0,
+                                        out m_dCartX, out m_dCartY, out m_dCartZ);
         }
     }
 }

@@ -29,6 +29,22 @@ namespace TET_dotnet
     public partial class TET : MarshalByRefObject, IDisposable
     {
         /// <summary>
+        /// Creates the engine instance that every call goes to.
+        /// </summary>
+        public unsafe TET()
+        {
+            tet = Module1.TET_new();
+        }
+
+        /// <summary>
+        /// Finalizer path: Dispose(false) reaches ReleaseOnFinalize.
+        /// </summary>
+        ~TET()
+        {
+            Dispose(false);
+        }
+
+        /// <summary>
         /// Explicit Dispose path. The disposed flag makes repeat calls do nothing, so the native
         /// instance is deleted at most once.
         /// </summary>
@@ -134,6 +150,90 @@ namespace TET_dotnet
             try
             {
                 result = Module1.TET_get_errnum(tet);
+            }
+            catch (TETException ex)
+            {
+                throw ex;
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Returns the document handle, or -1 when the document can't be opened; the error
+        /// details then tell why.
+        /// </summary>
+        public unsafe int open_document(string filename, string optlist)
+        {
+            int result;
+            try
+            {
+                // The file name goes to the engine as UTF-16 with its byte count.
+                Int32 len = 0;
+                sbyte* unicodestr = GetUnMngdUnicodeStr(filename, &len);
+                sbyte* utf8str = GetUnMngdUTF8Str(optlist);
+                result = Module1.TET_open_document(tet, unicodestr, len, utf8str);
+            }
+            catch (TETException ex)
+            {
+                throw ex;
+            }
+
+            return result;
+        }
+
+        public unsafe double pcos_get_number(int doc, string path)
+        {
+            double result;
+            try
+            {
+                sbyte* utf8str = GetUnMngdUTF8Str(path);
+                result = Module1.TET_pcos_get_number(tet, doc, utf8str);
+            }
+            catch (TETException ex)
+            {
+                throw ex;
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Returns -1 when the page has no more images. Otherwise returns 1 and the image is read
+        /// through imageid.
+        /// </summary>
+        public unsafe int get_image_info(int page)
+        {
+            int result;
+            try
+            {
+                m_ii = Module1.TET_get_image_info(tet, page);
+                result = (m_ii == null) ? -1 : 1;
+            }
+            catch (TETException ex)
+            {
+                throw ex;
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Returns null when the engine gives no data.
+        /// </summary>
+        public unsafe byte[] get_image_data(int doc, int imageid, string optlist)
+        {
+            byte[] result = null;
+            try
+            {
+                Int32 length = 0;
+                sbyte* utf8str = GetUnMngdUTF8Str(optlist);
+                sbyte* data = Module1.TET_get_image_data(tet, doc, imageid, &length, utf8str);
+                if (data != null)
+                {
+                    result = new byte[length];
+                    System.Runtime.InteropServices.Marshal.Copy((IntPtr)data, result, 0, length);
+                }
             }
             catch (TETException ex)
             {
@@ -311,6 +411,66 @@ namespace TET_dotnet
 
                 return result;
             }
+        }
+
+        /// <summary>
+        /// Reads the first 32-bit field of the block set by get_image_info. Returns -1 when that
+        /// block is null.
+        /// </summary>
+        public unsafe Int32 imageid
+        {
+            get
+            {
+                TET_image_info* ii = m_ii;
+                Int32 result;
+                if (ii != null)
+                {
+                    result = *(Int32*)ii;
+                }
+                else
+                {
+                    result = -1;
+                }
+
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// Reads a zero-terminated UTF-8 string of the engine. A null pointer gives null.
+        /// </summary>
+        internal static unsafe string GetUTF16Str(sbyte* utf8str)
+        {
+            if (utf8str == null)
+            {
+                return null;
+            }
+
+            int length = 0;
+            while (utf8str[length] != 0)
+            {
+                length++;
+            }
+
+            return new string(utf8str, 0, length, System.Text.Encoding.UTF8);
+        }
+
+        /// <summary>
+        /// A zero-terminated UTF-8 copy in unmanaged memory, which is not freed here. Null gives a
+        /// null pointer.
+        /// </summary>
+        internal static unsafe sbyte* GetUnMngdUTF8Str(string s)
+        {
+            if (s == null)
+            {
+                return (sbyte*)0;
+            }
+
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(s);
+            sbyte* ptr = (sbyte*)System.Runtime.InteropServices.Marshal.AllocHGlobal(bytes.Length + 1);
+            System.Runtime.InteropServices.Marshal.Copy(bytes, 0, (IntPtr)ptr, bytes.Length);
+            ptr[bytes.Length] = 0;
+            return ptr;
         }
 
         /// <summary>

@@ -1,0 +1,9 @@
+namespace Analist
+{
+    /// <summary>
+    /// A vertex of an AnPoligono: a point, nothing more.
+    /// </summary>
+    class AnVertex : AnPoint
+    {
+    }
+}
