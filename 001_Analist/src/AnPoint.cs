@@ -10,7 +10,7 @@ using Autodesk.AutoCAD.LayerManager;
 namespace Analist
 {
     /// <summary>
-    /// Local X, Y, Z plus Latitude and Longitude in degrees; callers convert them with Deg2Rad or
+    /// Local X, Y, Z plus Latitude and Longitude in degrees; callers convert them with
     /// GetRadianti. Commento carries the corner label TL, TR, BL or BR.
     /// </summary>
     public class AnPoint

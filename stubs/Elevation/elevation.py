@@ -14,6 +14,9 @@ def terrain(lat, lng):
 
 
 class Handler(BaseHTTPRequestHandler):
+    def log_message(self, *args):
+        pass
+
     def do_GET(self):
         query = parse_qs(urlparse(self.path).query)
         if not query.get("key", [""])[0]:
