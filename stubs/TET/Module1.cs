@@ -81,6 +81,13 @@ internal static unsafe class Module1
         return e.m_cDocs[doc];
     }
 
+    static Pagina GetPage(Engine e, int page, string apiname)
+    {
+        if (page < 0 || page >= e.m_cPages.Count || e.m_cPages[page] == null)
+            throw Errore(e, ERR_HANDLE, apiname, "Invalid page handle " + page);
+        return e.m_cPages[page];
+    }
+
     static IPdfImage GetImage(Engine e, Documento d, int imageid, string apiname)
     {
         if (imageid < 0 || imageid >= d.m_cImages.Count)
@@ -196,8 +203,7 @@ internal static unsafe class Module1
     public static void TET_close_page(TET_s* tet, int page)
     {
         Engine e = GetEngine(tet);
-        if (page < 0 || page >= e.m_cPages.Count || e.m_cPages[page] == null)
-            throw Errore(e, ERR_HANDLE, "TET_close_page", "Invalid page handle " + page);
+        GetPage(e, page, "TET_close_page");
         e.m_cPages[page] = null;
     }
 
@@ -208,9 +214,7 @@ internal static unsafe class Module1
     public static TET_image_info* TET_get_image_info(TET_s* tet, int page)
     {
         Engine e = GetEngine(tet);
-        if (page < 0 || page >= e.m_cPages.Count || e.m_cPages[page] == null)
-            throw Errore(e, ERR_HANDLE, "TET_get_image_info", "Invalid page handle " + page);
-        Pagina p = e.m_cPages[page];
+        Pagina p = GetPage(e, page, "TET_get_image_info");
         if (p.m_nNext >= p.m_cImageIds.Count)
             return null;
         *(Int32*)e.m_pImageInfo = p.m_cImageIds[p.m_nNext++];
