@@ -16,7 +16,7 @@ namespace Analist.Tests
 
             new AnpGoogleEarthMng().ImportSurfaceFromGoogleEarth(cViewer, 3, true, true);
 
-            Assert.Equal(0.001, cViewer.ElevationExaggeration);
+            Assert.Equal(1, cViewer.ElevationExaggeration);
             RECT cRect = new RECT();
             Assert.True(USER32.GetWindowRect((IntPtr)cViewer.GetRenderHwnd(), ref cRect));
             string csShot = AnCommon.LocalFolderPathGEImage + @"\AN_GOOGLE_EARTH_IMG_" + nId + ".jpg";

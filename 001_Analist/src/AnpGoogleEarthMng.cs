@@ -403,7 +403,10 @@ namespace Analist
             if (cWgsTrasfGoogle.Create(AnUtil.GetRadianti(lat_Sx), AnUtil.GetRadianti(lon_Sx), 
                                         AnUtil.GetRadianti(lat_Dx), AnUtil.GetRadianti(lon_Dx),
                                         0, 0, dDistanzaXDaCalcolare, 0, alt_Sx, alt_Dx) != 0)
+            {
+                pGEI.ElevationExaggeration = exaOld;
                 return;
+            }
 
             //Campioni e geo-referenziazione
             int nCampioniX = nCampioni;
@@ -449,6 +452,7 @@ namespace Analist
                                             ref xTrasf, ref yTrasf, ref ZnormT);
                 }
             }
+            pGEI.ElevationExaggeration = exaOld;
         }
         #endregion
     }
