@@ -45,8 +45,9 @@ namespace Analist
         /// </summary>
         public static int GetImageGoogleId()
         {
+            string csFolder = LocalFolderPathGEImage;
             int nId = 1;
-            while (File.Exists(LocalFolderPathGEImage + @"\AN_GOOGLE_EARTH_IMG_" + nId + ".jpg"))
+            while (File.Exists(csFolder + @"\AN_GOOGLE_EARTH_IMG_" + nId + ".jpg"))
                 nId++;
             return nId;
         }
