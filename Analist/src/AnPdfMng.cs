@@ -36,7 +36,7 @@ namespace Analist
 
             string optlist = "";
 
-            string resolution = "granularity=page";
+            string pageoptlist = "granularity=page";
 
             string imageoptlist = "compression=auto format=auto";
 
@@ -48,11 +48,11 @@ namespace Analist
 
             //Create file to output to
             Encoding unicode = new UnicodeEncoding(false, true);
-            byte[] unicodehearer = unicode.GetPreamble();
+            byte[] unicodeheader = unicode.GetPreamble();
             int doc;
             int endpage;
-            int pageWidth;
-            int pageHeight;
+            int imageWidth;
+            int imageHeight;
             int page;
 
             // Only one or two arguments are accepted.
@@ -100,7 +100,7 @@ namespace Analist
                 for (pageno = 1; pageno <= endpage; ++pageno)
                 {
                     /* Open the page */
-                    page = tet.open_page(doc, pageno, resolution);
+                    page = tet.open_page(doc, pageno, pageoptlist);
                     // i numbers the images on this page from 0 and goes into the file name. It
                     // restarts on every page.
                     int i = -1;
@@ -114,16 +114,16 @@ namespace Analist
                     {
                         i++;
 
-                        string outfilename;
-                        pageWidth = (int)(tet.pcos_get_number(doc, "images[" + tet.imageid + "]/Width"));
-                        pageHeight = (int)(tet.pcos_get_number(doc, "images[" + tet.imageid + "]/Height"));
+                        string outputoptlist;
+                        imageWidth = (int)(tet.pcos_get_number(doc, "images[" + tet.imageid + "]/Width"));
+                        imageHeight = (int)(tet.pcos_get_number(doc, "images[" + tet.imageid + "]/Height"));
 
                         int bitpc = (int)(tet.pcos_get_number(doc, "images[" + tet.imageid + "]/bpc"));
                         int idcolor = (int)(tet.pcos_get_number(doc, "images[" + tet.imageid + "]/colorspaceid"));
                         // Overwritten for each image, so the caller gets the size of the last one
                         // found.
-                        dWidth = pageWidth;
-                        dHeight = pageHeight;
+                        dWidth = imageWidth;
+                        dHeight = imageHeight;
 
                         //Output to memory or file
                         if (inmemory != 0)
@@ -131,8 +131,8 @@ namespace Analist
                             // In memory only the compression and format options are passed.
                             // imagedata keeps only the last image. A null result skips to the next
                             // image.
-                            outfilename = imageoptlist;
-                            imagedata = tet.get_image_data(doc, tet.imageid, outfilename);
+                            outputoptlist = imageoptlist;
+                            imagedata = tet.get_image_data(doc, tet.imageid, outputoptlist);
                             if (imagedata == null)
                             {
                                 continue;
@@ -142,9 +142,9 @@ namespace Analist
                         {
                             // Example: prefix "out", page 3, second image gives "out_p3_1".
                             // csFileName holds this same name.
-                            outfilename = imageoptlist + " filename={" + outputFile + "_p" + pageno + "_" + i + "}";
+                            outputoptlist = imageoptlist + " filename={" + outputFile + "_p" + pageno + "_" + i + "}";
                             csFileName = outputFile + "_p" + pageno + "_" + i;
-                            tet.write_image_file(doc, tet.imageid, outfilename);
+                            tet.write_image_file(doc, tet.imageid, outputoptlist);
                         }
                     }
 
