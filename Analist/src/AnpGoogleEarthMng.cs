@@ -75,13 +75,11 @@ namespace Analist
             // Straight-line distance between the two corners at height 0, in the unit
             // ConvertWGS84ToCartesiane returns.
             double DistanzaSingola = Math.Sqrt(Math.Pow(wgsX_Sx - wgsX_Dx, 2) + Math.Pow(wgsY_Sx - wgsY_Dx, 2) + Math.Pow(wgsZ_Sx - wgsZ_Dx, 2));
-            int width2 = nWidth;
-            int height2 = nHeight;
             // Example: nWidth 1000 over a distance of 500 gives 2 pixels per unit, so nHeight 600
             // becomes Height 300. dDistanzaXDaCalcolare is the distance again (1000 / 2 = 500).
-            double dMoltiplicatoreWidth = width2 / DistanzaSingola;
-            double Height = height2 / dMoltiplicatoreWidth;
-            double dDistanzaXDaCalcolare = width2 / dMoltiplicatoreWidth;
+            double dMoltiplicatoreWidth = nWidth / DistanzaSingola;
+            double Height = nHeight / dMoltiplicatoreWidth;
+            double dDistanzaXDaCalcolare = nWidth / dMoltiplicatoreWidth;
 
             // Trasformazione
             AnpWgsTrasf cWgsTrasfGoogle = new AnpWgsTrasf();
@@ -138,7 +136,6 @@ namespace Analist
             List<AnPoint> listCoords = new List<AnPoint>();
             List<double> calcCoordX = new List<double>();
             List<double> calcCoordY = new List<double>();
-            List<double> DistSingola = new List<double>();
 
             // r counts down, so yCoord rises from 0 to 1. Points are produced top row first, left
             // to right. Example: numCampioni 2 gives 9 calls, with x and y each in {0, 0.5, 1}.
@@ -158,12 +155,10 @@ namespace Analist
                     // queued UI events can run here too.
                     System.Windows.Forms.Application.DoEvents();
 
-                    double dX = 0;
-                    double dY = 0;
-                    dX = dDistanzaXDaCalcolare * xCoord;
+                    double dX = dDistanzaXDaCalcolare * xCoord;
                     // Y is flipped: yCoord 0 (top) gives Height and 1 (bottom) gives 0, so local Y
                     // grows upward from the bottom edge.
-                    dY = Height - Height * yCoord;
+                    double dY = Height - Height * yCoord;
                     calcCoordX.Add(dX);
                     calcCoordY.Add(dY);
                     AnPoint cAnPoint = new AnPoint();
@@ -216,19 +211,18 @@ namespace Analist
                 cXmlTrianglesLog.SetAttribute("import", "NO");
             }
 
-            XmlElement cXmlTrianglesUTM = cXmlGoogleLog.CreateElement("UTM");
-            cXmlGoogleLog.DocumentElement.PrependChild(cXmlTrianglesUTM);
+            XmlElement cXmlUTMLog = cXmlGoogleLog.CreateElement("UTM");
+            cXmlGoogleLog.DocumentElement.PrependChild(cXmlUTMLog);
             if (bUseUTM)
             {
-                cXmlTrianglesUTM.SetAttribute("use", "TRUE");
+                cXmlUTMLog.SetAttribute("use", "TRUE");
             }
             else
             {
-                cXmlTrianglesUTM.SetAttribute("use", "FALSE");
+                cXmlUTMLog.SetAttribute("use", "FALSE");
             }
             // Save replaces any file already at this path.
-            string csPathLog= AnCommon.FileXmlImportTmpPath;
-            cXmlGoogleLog.Save(csPathLog);
+            cXmlGoogleLog.Save(AnCommon.FileXmlImportTmpPath);
         }
 
         private void bgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -356,11 +350,8 @@ namespace Analist
             RECT oMainWinRect = new RECT();
             USER32.GetWindowRect(hWnd, ref oMainWinRect);
             // Window size in pixels, used as the image width and height in the scaling below.
-            int borderWidth = (oMainWinRect.right - oMainWinRect.left);
-            int borderHeight = (oMainWinRect.bottom - oMainWinRect.top);
-
-            int x_Res = borderWidth;
-            int y_Res = borderHeight;
+            int windowWidth = (oMainWinRect.right - oMainWinRect.left);
+            int windowHeight = (oMainWinRect.bottom - oMainWinRect.top);
 
             // (-1,-1) and (1,-1) are the two corners that share y = -1.
             EARTHLib.PointOnTerrainGE coordPixel = pGEI.GetPointOnTerrainFromScreenCoords(-1, -1);
@@ -392,11 +383,9 @@ namespace Analist
 
             // Same scaling as the web path, but each corner keeps its terrain altitude.
             double DistanzaSingola = Math.Sqrt(Math.Pow(wgsX_Sx - wgsX_Dx, 2) + Math.Pow(wgsY_Sx - wgsY_Dx, 2) + Math.Pow(wgsZ_Sx - wgsZ_Dx, 2));
-            int width2 = x_Res;
-            int height2 = y_Res;
-            double dMoltiplicatoreWidth = width2 / DistanzaSingola;
-            double Height = height2 / dMoltiplicatoreWidth;
-            double dDistanzaXDaCalcolare = width2 / dMoltiplicatoreWidth;
+            double dMoltiplicatoreWidth = windowWidth / DistanzaSingola;
+            double Height = windowHeight / dMoltiplicatoreWidth;
+            double dDistanzaXDaCalcolare = windowWidth / dMoltiplicatoreWidth;
 
             // Trasformazione
             AnpWgsTrasf cWgsTrasfGoogle = new AnpWgsTrasf();
