@@ -52,10 +52,9 @@ namespace TET_dotnet
         {
             if (!this.disposed)
             {
-                TET_s* tet = this.tet;
-                if (tet != null)
+                if (this.tet != null)
                 {
-                    Module1.TET_delete(tet);
+                    Module1.TET_delete(this.tet);
                 }
 
                 // The pointer is cleared before the object is marked disposed, so no later call is
@@ -73,10 +72,9 @@ namespace TET_dotnet
         {
             if (!this.disposed)
             {
-                TET_s* tet = this.tet;
-                if (tet != null)
+                if (this.tet != null)
                 {
-                    Module1.TET_delete(tet);
+                    Module1.TET_delete(this.tet);
                 }
 
                 this.tet = null;
@@ -375,11 +373,10 @@ namespace TET_dotnet
         {
             get
             {
-                TET_char_info* gi = m_gi;
                 Int32 result;
-                if (gi != null)
+                if (m_gi != null)
                 {
-                    result = *(Int32*)gi;
+                    result = *(Int32*)m_gi;
                 }
                 else
                 {
@@ -398,11 +395,10 @@ namespace TET_dotnet
         {
             get
             {
-                TET_color_info* ci = m_ci;
                 Int32 result;
-                if (ci != null)
+                if (m_ci != null)
                 {
-                    result = *(Int32*)ci;
+                    result = *(Int32*)m_ci;
                 }
                 else
                 {
@@ -421,11 +417,10 @@ namespace TET_dotnet
         {
             get
             {
-                TET_image_info* ii = m_ii;
                 Int32 result;
-                if (ii != null)
+                if (m_ii != null)
                 {
-                    result = *(Int32*)ii;
+                    result = *(Int32*)m_ii;
                 }
                 else
                 {
@@ -496,7 +491,7 @@ namespace TET_dotnet
                 else
                 {
                     IntPtr bstr = System.Runtime.InteropServices.Marshal.StringToBSTR(s);
-                    ptr = (sbyte*)((char*)bstr.ToPointer());
+                    ptr = (sbyte*)bstr.ToPointer();
                     if (ptr != null)
                     {
                         length = s.Length;
@@ -514,7 +509,7 @@ namespace TET_dotnet
         /// same release.
         /// </summary>
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
