@@ -44,10 +44,10 @@ namespace Analist
             }
             XmlDocument cXmlGoogleLog = new XmlDocument();
             XmlDeclaration xmldecl = cXmlGoogleLog.CreateXmlDeclaration("1.0", "utf-8", null);
-            XmlElement root1 = cXmlGoogleLog.CreateElement("GOOGLEIMPORT");
+            XmlElement cXmlRootLog = cXmlGoogleLog.CreateElement("GOOGLEIMPORT");
             cXmlGoogleLog.InsertBefore(xmldecl, cXmlGoogleLog.DocumentElement);
-            cXmlGoogleLog.AppendChild(root1);
-            root1.SetAttribute("import", "OK");
+            cXmlGoogleLog.AppendChild(cXmlRootLog);
+            cXmlRootLog.SetAttribute("import", "OK");
             // Going by the TL label the loop gives to y = 0, y = 0 is the top, so (0,1) and (1,1)
             // are the bottom-left and bottom-right corners.
             object[] parm = new object[] { 0, 1 };
