@@ -411,12 +411,7 @@ namespace Analist
           
             //Acquisizione Immagini
             int nIdImage = AnCommon.GetImageGoogleId();
-
-            // The image folder is created on first use.
-            if(!Directory.Exists(AnCommon.LocalFolderPath + @"\Analist\GoogleImage"))
-                Directory.CreateDirectory(AnCommon.LocalFolderPath + @"\Analist\GoogleImage");
-
-            string csPath = AnCommon.LocalFolderPath + @"\Analist\GoogleImage\AN_GOOGLE_EARTH_IMG_" + nIdImage + ".jpg";
+            string csPath = AnCommon.LocalFolderPathGEImage + @"\AN_GOOGLE_EARTH_IMG_" + nIdImage + ".jpg";
             pGEI.SaveScreenShot(csPath, 100);
             // Waits one second after the screenshot before sampling starts.
             Thread.Sleep(1000);
